@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace frontend_wpf
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 4)]
+    public struct BackendIEEE80211GeneralStats
+    {
+        public UInt32 magic;
+        public UInt32 version;
+
+        public UInt32 frameCount;
+        public UInt32 framesParsed;
+        public UInt32 framesSkipped;
+
+        public UInt32 minFrameSize;
+        public UInt32 maxFrameSize;
+    };
+}
