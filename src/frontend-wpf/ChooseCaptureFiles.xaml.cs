@@ -50,7 +50,7 @@ namespace frontend_wpf
                 get { return this.type_ == eType.TYPE_FILE ? "" : this.pattern_; }
             }
 
-            public eType Type { get; }
+            public eType Type { get { return this.type_; } }
         }
 
         private MainWindow mainWindow_;
@@ -306,6 +306,11 @@ namespace frontend_wpf
 
         private void buttonAddPattern_Click(object sender, RoutedEventArgs e)
         {
+            AddCaptureFilesPattern dlg = new AddCaptureFilesPattern(mainWindow_);
+            dlg.Owner = mainWindow_;
+            if (dlg.ShowDialog() != true) return;
+            modelObjects_.Add(new EntryViewModel(dlg.dirPath(), dlg.fileNamePattern()));
+            createViewRows();
         }
 
         private void buttonRemoveEntry_Click(object sender, RoutedEventArgs e)

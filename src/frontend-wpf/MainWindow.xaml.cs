@@ -466,7 +466,10 @@ namespace frontend_wpf
 			foreach (var fileSpec in fileSpecs)
 			{
 				if (fileSpec.Type == ChooseCaptureFiles.EntryViewModel.eType.TYPE_PATTERN)
-				{ }
+				{
+					BackendInterface.backendAddCaptureFilesPattern(
+						backendHandle_, System.IO.Path.Combine(fileSpec.FilePath, fileSpec.Pattern));
+				}
 				else
 					BackendInterface.backendAddCaptureFile(
 						backendHandle_, fileSpec.FilePath);
@@ -544,6 +547,8 @@ namespace frontend_wpf
 		void MainNavi_About_Click(object sender, RoutedEventArgs e)
 		{
 			var page = new AboutDlg();
+			page.setFrontendVersionString(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
+			page.initialize();
 			mainFrame.Navigate(page);
 		}
 
@@ -766,7 +771,30 @@ namespace frontend_wpf
 		}
 
 		public void ipAddressesTable_selectedIPv4Addr(uint addr)
-		{ }
+		{
+			if (state_ == eState.IPV4_INTERADDR_CHOOSEADDR1)
+			{
+				ipv4TempAddr_.addr = addr;
+				state_ = eState.IPV4_INTERADDR_CHOOSEADDR2;
+
+				var page = new IpAddressesTablePage(
+					this,
+					backendHandle_,
+					IpAddressesTablePage.eAddrListType.SourceAndDestAddresses,
+					IpAddressesTablePage.eMode.ALLOW_ADDR_SELECTION);
+				page.setWindowTitle("Choose second address");
+				page.setHeadlineText("Choose second address");
+				mainFrame.Navigate(page);
+			}
+			else if (state_ == eState.IPV4_INTERADDR_CHOOSEADDR2)
+			{
+				state_ = eState.IPV4_INTERADDR_STATS;
+
+				var window = new Ipv4InterAddressStatsPage(this, backendHandle_, ipv4TempAddr_.addr, addr);
+				window.Owner = this;
+				window.Show();
+			}
+		}
 
 		public void ipv4Menu_clickedIPv4InterAddrStats()
 		{
@@ -776,7 +804,7 @@ namespace frontend_wpf
 				this,
 				backendHandle_,
 				IpAddressesTablePage.eAddrListType.SourceAndDestAddresses,
-				IpAddressesTablePage.eMode.DISPLAY_ONLY);
+				IpAddressesTablePage.eMode.ALLOW_ADDR_SELECTION);
 			page.setWindowTitle("Choose first address");
 			page.setHeadlineText("Choose first address");
 			mainFrame.Navigate(page);
@@ -936,6 +964,9 @@ namespace frontend_wpf
 		public void scratchSpaceAddEditScalarEntryCanceled(
 			eScratchSpaceAddEditScalarEntryType type)
 		{
+			addEditListEntryActive_ = false;
+			scratchSpaceAddListEntryKey_ = null;
+
 			var page = new ScratchSpaceTablePage(this);
 			mainFrame.Navigate(page);
 		}
@@ -1025,6 +1056,9 @@ namespace frontend_wpf
 
 		public void scratchSpaceEditListEntryCanceled()
 		{
+			addEditListEntryActive_ = false;
+			scratchSpaceAddListEntryKey_ = null;
+
 			var page = new ScratchSpaceTablePage(this);
 			mainFrame.Navigate(page);
 		}

@@ -57,8 +57,8 @@ namespace frontend_wpf
 
             MainWindow.eScratchSpaceAddEditScalarEntryType eSSSAEScalarEntryType = 
                 keyModifiable_ ?
-                valueEntryPossible_ ? MainWindow.eScratchSpaceAddEditScalarEntryType.scratchSpaceAddEditScalarTypeUserValue : MainWindow.eScratchSpaceAddEditScalarEntryType.scratchSpaceAddEditScalarTypeComputeEnvValue
-                : MainWindow.eScratchSpaceAddEditScalarEntryType.scratchSpaceAddEditScalarTypeLicTbxValue; 
+                valueEntryPossible_ ? MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEMOD : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEFIXED
+                : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYFIXED_VALUEMOD; 
 
             mainWindow_.scratchSpaceAddEditScalarEntryConfirmed(eSSSAEScalarEntryType, tmpEnteredKey, tmpEnteredValue);
 
@@ -70,8 +70,8 @@ namespace frontend_wpf
 
             MainWindow.eScratchSpaceAddEditScalarEntryType eSSSAEScalarEntryType =
                 keyModifiable_ ?
-                valueEntryPossible_ ? MainWindow.eScratchSpaceAddEditScalarEntryType.scratchSpaceAddEditScalarTypeUserValue : MainWindow.eScratchSpaceAddEditScalarEntryType.scratchSpaceAddEditScalarTypeComputeEnvValue
-                : MainWindow.eScratchSpaceAddEditScalarEntryType.scratchSpaceAddEditScalarTypeLicTbxValue;
+                valueEntryPossible_ ? MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEMOD : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEFIXED
+                : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYFIXED_VALUEMOD;
 
             mainWindow_.scratchSpaceAddEditScalarEntryCanceled(eSSSAEScalarEntryType);
         }

@@ -9,7 +9,7 @@ namespace frontend_wpf
 
         protected override uint buttonCount()
         {
-            return 5;
+            return 6;
         }
 
         protected override String buttonTitle(uint index)
@@ -21,6 +21,7 @@ namespace frontend_wpf
                 case 2: return "Source+Dest addr. list";
                 case 3: return "Source only addr. list";
                 case 4: return "Dest only addr. list";
+                case 5: return "Inter-address stats";
                 default: return "";
             }
         }
@@ -39,6 +40,7 @@ namespace frontend_wpf
                 case 2: mainWindow_.ipv4Menu_clickedIPv4AddrListType(MainWindow.eAddrListType.SourceAndDestAddresses); break;
                 case 3: mainWindow_.ipv4Menu_clickedIPv4AddrListType(MainWindow.eAddrListType.SourceOnlyAddresses); break;
                 case 4: mainWindow_.ipv4Menu_clickedIPv4AddrListType(MainWindow.eAddrListType.DestOnlyAddresses); break;
+                case 5: mainWindow_.ipv4Menu_clickedIPv4InterAddrStats(); break;
             }
         }
     }

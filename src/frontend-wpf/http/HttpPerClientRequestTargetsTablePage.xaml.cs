@@ -218,6 +218,9 @@ namespace frontend_wpf
 		
 		private void updateModelObjects()
 		{
+			if (pageCount_ == 0)
+				return;
+
 			StringBuilder strBldr = new StringBuilder(32);
 			
 			int numEntries = ( ( entriesOnLastPage_ > 0 ) && ( curPageNo_ == ( pageCount_ - 1 ) ) ) ? entriesOnLastPage_ : entriesPerPage_;

@@ -338,6 +338,8 @@ namespace frontend_wpf
 
                     this.modelObjects_[i].AddrIPv4 = this.beAddr_.addr;
                     this.modelObjects_[i].AddrStr = Utils.formatIpv4Addr(this.beAddr_.addr);
+                    this.modelObjects_[i].FirstSeenTimestampStr = "";
+                    this.modelObjects_[i].LastSeenTimestampStr = "";
                 }
             }
         }

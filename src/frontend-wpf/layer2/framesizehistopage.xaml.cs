@@ -1,7 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Timers;
 using System.Windows;
