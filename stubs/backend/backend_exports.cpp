@@ -170,31 +170,30 @@ const typename Map::value_type* entryAt(Backend* b, const char* key, const Map& 
 
 // ---- IPv4 address lists ----
 
+// eBackendAddrListType
+enum { SOURCE_ADDRESSES, DEST_ADDRESSES, SOURCE_AND_DEST_ADDRESSES, SOURCE_ONLY_ADDRESSES, DEST_ONLY_ADDRESSES };
+
 bool inList(const Ipv4AddrInfo& info, int listType)
 {
     bool src = info.asSource.seen, dst = info.asDest.seen;
     switch (listType)
     {
-        case 0: return src;
-        case 1: return dst;
-        case 2: return src && dst;
-        case 3: return src && !dst;
-        case 4: return dst && !src;
+        case SOURCE_ADDRESSES: return src;
+        case DEST_ADDRESSES: return dst;
+        case SOURCE_AND_DEST_ADDRESSES: return src && dst;
+        case SOURCE_ONLY_ADDRESSES: return src && !dst;
+        case DEST_ONLY_ADDRESSES: return dst && !src;
     }
     return false;
 }
 
+// at least one packet inside the window (bounds included), in a role that puts the address in the list
 bool inTimeWindow(const Ipv4AddrInfo& info, int listType, int64_t start, int64_t end)
 {
-    for (const AddrRole* role : {&info.asSource, &info.asDest})
-    {
-        if ((role == &info.asSource && listType == 1) || (role == &info.asDest && listType == 0)) continue;
-        for (int64_t sec : role->seconds)
-        {
-            if (sec >= start && sec <= end) return true;
-        }
-    }
-    return false;
+    auto hasTraffic = [&](const AddrRole& role) {
+        return std::any_of(role.seconds.begin(), role.seconds.end(), [&](int64_t sec) { return sec >= start && sec <= end; });
+    };
+    return (listType != DEST_ADDRESSES && hasTraffic(info.asSource)) || (listType != SOURCE_ADDRESSES && hasTraffic(info.asDest));
 }
 
 bool passesFilter(uint32_t addr, const BackendIPv4AddrFilter& f)
@@ -229,9 +228,10 @@ void ipv4ListEntryOut(Backend* b, int listType, const BackendIPv4AddrFilter* fil
     // source and dest list: either role; the others: the role that puts the address in the list
     const AddrRole& src = entry->second.asSource;
     const AddrRole& dst = entry->second.asDest;
-    const AddrRole& role = (listType == 1 || listType == 4) ? dst : src;
-    int64_t first = (listType == 2) ? std::min(src.firstUs, dst.firstUs) : role.firstUs;
-    int64_t last = (listType == 2) ? std::max(src.lastUs, dst.lastUs) : role.lastUs;
+    const AddrRole& role = (listType == DEST_ADDRESSES || listType == DEST_ONLY_ADDRESSES) ? dst : src;
+    bool bothRoles = (listType == SOURCE_AND_DEST_ADDRESSES);
+    int64_t first = bothRoles ? std::min(src.firstUs, dst.firstUs) : role.firstUs;
+    int64_t last = bothRoles ? std::max(src.lastUs, dst.lastUs) : role.lastUs;
     copyStr(firstSeenOut, firstSeenSize, formatTimestamp(first));
     copyStr(lastSeenOut, lastSeenSize, formatTimestamp(last));
 }
@@ -564,10 +564,12 @@ BACKEND_API void backendGetTcpGeneralStats(void* handle, BackendTcpGeneralStats*
         if (c.reset) t.streamsReset++;
         if (!c.synSeen) continue;
 
-        for (int opt = 0; opt < 3; opt++)  // used / offered in SYN only / not used
+        const int USED = 0, OFFERED_NOT_USED = 1, NOT_USED = 2;
+        for (int opt = 0; opt < 3; opt++)
         {
             uint8_t bit = (uint8_t)(1 << opt);
-            t.optionUsed[opt][!(c.synOptions & bit) ? 2 : (c.synAckSeen && (c.synAckOptions & bit)) ? 0 : 1]++;
+            bool offered = c.synOptions & bit, taken = c.synAckSeen && (c.synAckOptions & bit);
+            t.optionUsed[opt][!offered ? NOT_USED : taken ? USED : OFFERED_NOT_USED]++;
         }
         if (c.synAckSeen)
         {
