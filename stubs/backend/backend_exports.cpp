@@ -354,17 +354,20 @@ BACKEND_API int backendParseCaptureFilesWithContext(void* handle, BackendParsing
     files.swap(b->files);
 
     uint64_t totalBytes = 0, bytesBefore = 0;
+    std::vector<uint64_t> sizes;
     for (auto& file : files)
     {
         std::error_code ec;
         uint64_t size = std::filesystem::file_size(std::filesystem::u8path(file), ec);
-        totalBytes += ec ? 0 : size;
+        sizes.push_back(ec ? 0 : size);
+        totalBytes += sizes.back();
     }
 
     int result = 0;
     uint32_t packets = 0;
-    for (auto& file : files)
+    for (size_t i = 0; i < files.size(); i++)
     {
+        const std::string& file = files[i];
         char errbuf[PCAP_ERRBUF_SIZE];
         pcap_t* p = pcap_open_offline_with_tstamp_precision(file.c_str(), PCAP_TSTAMP_PRECISION_MICRO, errbuf);
         if (!p)
@@ -394,9 +397,7 @@ BACKEND_API int backendParseCaptureFilesWithContext(void* handle, BackendParsing
         }
         if (rc == PCAP_ERROR) result = 1;
 
-        std::error_code ec;
-        uint64_t size = std::filesystem::file_size(std::filesystem::u8path(file), ec);
-        bytesBefore += ec ? 0 : size;
+        bytesBefore += sizes[i];
         if (ctx->cbProgress) ctx->cbProgress(handle, bytesBefore, totalBytes, packets, file.c_str());
         pcap_close(p);
     }
