@@ -173,8 +173,8 @@ namespace frontend_wpf
                 if (confirmButtonText_ != null && confirmButtonText_.Length > 0)
                 {
                     buttonConfirm.Content = confirmButtonText_;
-                    buttonConfirm.IsEnabled = false;
                 }
+                buttonConfirm.IsEnabled = selectedEntryKey_ != null;
                 buttonConfirm.Visibility = Visibility.Visible;
             }
             else
