@@ -533,7 +533,8 @@ BACKEND_API void backendGetIpv4PerAddrGeneralStats(void* handle, BackendIPv4PerA
 {
     auto& addrs = be(handle)->s.ipv4Addrs;
     auto it = addrs.find(addr->addr);
-    Ipv4AddrInfo info = (it == addrs.end()) ? Ipv4AddrInfo() : it->second;
+    static const Ipv4AddrInfo unseen;
+    const Ipv4AddrInfo& info = (it == addrs.end()) ? unseen : it->second;
     out->tcpPktsSent = info.tcpPktsSent;
     out->tcpPktsRcvd = info.tcpPktsRcvd;
     out->udpPktsSent = info.udpPktsSent;
