@@ -249,6 +249,9 @@ namespace frontend_wpf
 
         private void updateModelObjects()
         {
+            if (pageCount_ == 0)
+                return;
+
             int entriesOnThisPage;
 
             if (entriesOnLastPage_ > 0)

@@ -290,6 +290,9 @@ namespace frontend_wpf
 
         private void updateModelObjects()
         {
+            if (this.pageCount_ == 0)
+                return;
+
             int currentPageCount;
 
             if (this.addressesOnLastPage_ > 0)

@@ -155,6 +155,8 @@ namespace frontend_wpf
 
         private void updateModelObjects()
         {
+            if (pageCount_ == 0) return;
+
             int U = ((entriesOnLastPage_ > 0) ? ((curPageNo_ == (pageCount_ - 1)) ? entriesOnLastPage_ : entriesPerPage_) : entriesPerPage_);
 
             for (int i = 0; i < U; i++)

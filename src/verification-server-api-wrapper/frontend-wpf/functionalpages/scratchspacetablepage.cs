@@ -300,6 +300,9 @@ namespace frontend_wpf
 
         private void updateModelObjects()
         {
+            if (pageCount_ == 0)
+                return;
+
             string myName;
             string myValue;
             List<string> myList;
