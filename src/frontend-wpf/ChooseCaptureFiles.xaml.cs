@@ -321,13 +321,13 @@ namespace frontend_wpf
                 return;
             }
 
-            EntryViewModel entry = modelObjects_[dataGrid.SelectedIndex];
+            EntryViewModel entry = (EntryViewModel)dataGrid.SelectedItem;
             if (MessageBox.Show("Do you really want to remove this entry?\n\n" +
                 entry.FilePath, "", MessageBoxButton.YesNo) == MessageBoxResult.No)
             {
                 return;
             }
-            modelObjects_.RemoveAt(dataGrid.SelectedIndex);
+            modelObjects_.Remove(entry);
             dataGrid.SelectedIndex = -1;
             createViewRows();
             endisableRemoveEntryButton(false);

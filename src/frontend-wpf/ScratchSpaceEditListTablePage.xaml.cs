@@ -228,8 +228,8 @@ namespace frontend_wpf
             }
             else
             {
-                selectedEntryValue_ = modelObjects_[dataGrid.SelectedIndex].Value;
-                selectedEntryIndex_ = (curPageNo_ * entriesPerPage_) + dataGrid.SelectedIndex;
+                selectedEntryValue_ = ((EntryViewModel)dataGrid.SelectedItem).Value;
+                selectedEntryIndex_ = (curPageNo_ * entriesPerPage_) + Array.IndexOf(modelObjects_, dataGrid.SelectedItem);
                 textboxEntryValueForChange.Text     = selectedEntryValue_;
                 buttonCommitValueChange.IsEnabled   = false;
                 buttonRollbackValueChange.IsEnabled = false;

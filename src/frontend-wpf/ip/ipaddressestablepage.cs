@@ -366,7 +366,7 @@ namespace frontend_wpf
             }
             else
             {
-                this.lblSelectedItem.Content = itemToString(this.modelObjects_[this.dataGrid.SelectedIndex]);
+                this.lblSelectedItem.Content = itemToString(this.dataGrid.SelectedItem);
 
                 this.buttonUseSelectedAddress.IsEnabled = true;
             }
@@ -546,7 +546,7 @@ namespace frontend_wpf
             if (this.dataGrid.SelectedIndex < 0)
                 return;
 
-            UInt32 ipv4Addr = this.modelObjects_[this.dataGrid.SelectedIndex].AddrIPv4;
+            UInt32 ipv4Addr = ((AddressViewModel)this.dataGrid.SelectedItem).AddrIPv4;
 
             this.mainWindow_.ipAddressesTable_selectedIPv4Addr(ipv4Addr);
         }

@@ -373,8 +373,8 @@ namespace frontend_wpf
             }
             else
             {
-                selectedEntryKey_ = modelObjects_[dataGrid.SelectedIndex].Name;
-                selectedEntryValue_ = modelObjects_[dataGrid.SelectedIndex].Value;
+                selectedEntryKey_ = ((EntryViewModel)dataGrid.SelectedItem).Name;
+                selectedEntryValue_ = ((EntryViewModel)dataGrid.SelectedItem).Value;
                 buttonEditEntry.IsEnabled = true;
                 buttonRemoveEntry.IsEnabled = true;
                 if (confirmButtonPresent_)
