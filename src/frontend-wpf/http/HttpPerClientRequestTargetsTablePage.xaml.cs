@@ -2,6 +2,8 @@ using System;
 using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -378,6 +380,11 @@ namespace frontend_wpf
 		
 		static private readonly Action EmptyDelegate = delegate() { };
 		
+		private static string jsonEscape(string value)
+		{
+			return JsonEncodedText.Encode(value, JavaScriptEncoder.UnsafeRelaxedJsonEscaping).ToString();
+		}
+		
 		void buttonExportToClipboard_Click(object sender, RoutedEventArgs e)
 		{
 			bool csv = sender == buttonExportCsvToClipboard;
@@ -422,11 +429,11 @@ namespace frontend_wpf
 						strBldr.Append("\",\n\t\t\t\"timestamp\": \"");
 						strBldr.Append(timestampStr.ToString());
 						strBldr.Append("\",\n\t\t\t\"hostHeaderValue\": \"");
-						strBldr.Append(beHttpRequestTarget_.hostHeaderVal);
+						strBldr.Append(jsonEscape(beHttpRequestTarget_.hostHeaderVal));
 						strBldr.Append("\",\n\t\t\t\"requestTarget\": \"");
-						strBldr.Append(beHttpRequestTarget_.requestTarget);
+						strBldr.Append(jsonEscape(beHttpRequestTarget_.requestTarget));
 						strBldr.Append("\",\n\t\t\t\"userAgent\": \"");
-						strBldr.Append(beHttpUserAgent_.userAgent);
+						strBldr.Append(jsonEscape(beHttpUserAgent_.userAgent));
 						strBldr.Append("\"\n");
 						
 						if (curGlobalIndex < totalEntryCount - 1)
