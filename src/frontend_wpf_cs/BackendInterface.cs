@@ -230,25 +230,25 @@ namespace frontend_wpf
         }
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetIcmpv4UnreachableHostAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut);
+        public extern static void backendGetIcmpv4UnreachableHostAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut, int index);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static int backendGetIcmpv4UnreachableNetAddrCount(IntPtr handle);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetIcmpv4UnreachableNetAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut);
+        public extern static void backendGetIcmpv4UnreachableNetAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut, int index);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static int backendGetIcmpv4TimeExceededSourceAddrCount(IntPtr handle);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetIcmpv4TimeExceededSourceAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut);
+        public extern static void backendGetIcmpv4TimeExceededSourceAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut, int index);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static int backendGetIcmpv4TimeExceededDestAddrCount(IntPtr handle);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetIcmpv4TimeExceededDestAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut);
+        public extern static void backendGetIcmpv4TimeExceededDestAddrAt(IntPtr handle, ref BackendIPv4Addr addrOut, int index);
 
         // both TCP and UDP port lists
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
