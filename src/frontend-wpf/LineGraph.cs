@@ -71,6 +71,9 @@ namespace frontend_wpf
 
             xrange_ = maxxval_ - minxval_;
             yrange_ = maxyval_ - minyval_;
+
+            if (xrange_ == 0) xrange_ = 1;
+            if (yrange_ == 0) yrange_ = 1;
         }
 
         private void transformPointFromUserToScreenSpace(ref Point pt, double w, double h)

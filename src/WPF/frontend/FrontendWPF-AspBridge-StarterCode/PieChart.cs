@@ -29,10 +29,14 @@ namespace frontend_wpf
 			if (minval != Double.PositiveInfinity) minval_ = minval;
 			if (maxval != Double.NegativeInfinity) maxval_ = maxval;
 
-			// create default brushes if none were allocated
-			if (null == piecesBrushes_)
+			// create default brushes if none (or not one per value) were allocated
+			if ((null == piecesBrushes_) || (piecesBrushes_.Length != vals_.Length))
 			{
 				createDefaultPiecesBrushes();
+			}
+			if ((null != labels_) && (labels_.Length != vals_.Length))
+			{
+				labels_ = null;
 			}
 			if (null != diagramGeometries_)
 			{
