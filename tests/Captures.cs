@@ -120,6 +120,7 @@ namespace frontend_wpf.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "frontend_wpf_tests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(dir, true);
             return dir;
         }
 
