@@ -1,5 +1,5 @@
 // Stand-in for backend.dll, the native library that frontend_wpf calls through
-// src/frontend_wpf_cs/BackendInterface.cs. It is not the original backend: a small
+// src/frontend-wpf/BackendInterface.cs. It is not the original backend: a small
 // replacement that parses capture files with libpcap and keeps the statistics that
 // the pages ask for. Structs are laid out as the C# ones in src/frontend-wpf/Data/.
 #pragma once
