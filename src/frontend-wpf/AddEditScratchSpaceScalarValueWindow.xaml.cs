@@ -55,12 +55,12 @@ namespace frontend_wpf
             if (keyModifiable_) enteredKey_ = tmpEnteredKey;
             if (valueEntryPossible_) enteredValue_ = tmpEnteredValue;
 
-            MainWindow.eScratchSpaceAddEditScalarEntryType eSSSAEScalarEntryType = 
+            MainWindow.eScratchSpaceAddEditScalarEntryType entryType = 
                 keyModifiable_ ?
                 valueEntryPossible_ ? MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEMOD : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEFIXED
                 : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYFIXED_VALUEMOD; 
 
-            mainWindow_.scratchSpaceAddEditScalarEntryConfirmed(eSSSAEScalarEntryType, tmpEnteredKey, tmpEnteredValue);
+            mainWindow_.scratchSpaceAddEditScalarEntryConfirmed(entryType, tmpEnteredKey, tmpEnteredValue);
 
         }
 
@@ -68,12 +68,12 @@ namespace frontend_wpf
         {
             isConfirmed_ = false;
 
-            MainWindow.eScratchSpaceAddEditScalarEntryType eSSSAEScalarEntryType =
+            MainWindow.eScratchSpaceAddEditScalarEntryType entryType =
                 keyModifiable_ ?
                 valueEntryPossible_ ? MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEMOD : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYMOD_VALUEFIXED
                 : MainWindow.eScratchSpaceAddEditScalarEntryType.KEYFIXED_VALUEMOD;
 
-            mainWindow_.scratchSpaceAddEditScalarEntryCanceled(eSSSAEScalarEntryType);
+            mainWindow_.scratchSpaceAddEditScalarEntryCanceled(entryType);
         }
 
     }

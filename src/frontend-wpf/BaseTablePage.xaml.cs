@@ -17,10 +17,10 @@ namespace frontend_wpf
         protected MainWindow mainWindow_;
         protected IntPtr backendHandle_ = IntPtr.Zero;
 
-        protected BaseTablePage(MainWindow mainWindow, IntPtr BackendHandle)
+        protected BaseTablePage(MainWindow mainWindow, IntPtr backendHandle)
         {
             mainWindow_ = mainWindow;
-            backendHandle_ = BackendHandle;
+            backendHandle_ = backendHandle;
             InitializeComponent();
         }
 

@@ -84,20 +84,20 @@ namespace frontend_wpf
 
         private void addColumns()
         {
-            DataGridTextColumn col1 = new DataGridTextColumn();
-            col1.Header = "Path";
-            col1.Binding = new System.Windows.Data.Binding("FilePath");
-            dataGrid.Columns.Add(col1);
+            DataGridTextColumn col = new DataGridTextColumn();
+            col.Header = "Path";
+            col.Binding = new System.Windows.Data.Binding("FilePath");
+            dataGrid.Columns.Add(col);
 
-            col1 = new DataGridTextColumn();
-            col1.Header = "Type";
-            col1.Binding = new System.Windows.Data.Binding("TypeString");
-            dataGrid.Columns.Add(col1);
+            col = new DataGridTextColumn();
+            col.Header = "Type";
+            col.Binding = new System.Windows.Data.Binding("TypeString");
+            dataGrid.Columns.Add(col);
 
-            col1 = new DataGridTextColumn();
-            col1.Header = "Pattern";
-            col1.Binding = new System.Windows.Data.Binding("Pattern");
-            dataGrid.Columns.Add(col1);
+            col = new DataGridTextColumn();
+            col.Header = "Pattern";
+            col.Binding = new System.Windows.Data.Binding("Pattern");
+            dataGrid.Columns.Add(col);
         }
 
         private void createViewRows()

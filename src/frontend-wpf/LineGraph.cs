@@ -93,8 +93,8 @@ namespace frontend_wpf
             double graphw = 0.9 * Width;
             double yAxisPosX = w - graphw;
 
-            double grapgh = 0.9 * Height;
-            double xAxisPosY = h - 1 - (h - grapgh);
+            double graphh = 0.9 * Height;
+            double xAxisPosY = h - 1 - (h - graphh);
 
             dc.DrawRectangle(Brushes.Black, null, new Rect(0,0,w,h));
 
@@ -122,7 +122,7 @@ namespace frontend_wpf
             {
                 pt0_.X = 0;
                 pt0_.Y = yval;
-                transformPointFromUserToScreenSpace(ref pt0_, graphw, grapgh);
+                transformPointFromUserToScreenSpace(ref pt0_, graphw, graphh);
                 pt0_.X = yAxisPosX;
                 pt1_.X = w-1;
                 pt1_.Y = pt0_.Y;
@@ -140,12 +140,12 @@ namespace frontend_wpf
                 pt0_.X = xvals_[i];
                 pt0_.Y = yvals_[i];
 
-                transformPointFromUserToScreenSpace(ref pt0_, graphw, grapgh);
+                transformPointFromUserToScreenSpace(ref pt0_, graphw, graphh);
 
                 pt1_.X = xvals_[i + 1];
                 pt1_.Y = yvals_[i + 1];
 
-                transformPointFromUserToScreenSpace(ref pt1_, graphw, grapgh);
+                transformPointFromUserToScreenSpace(ref pt1_, graphw, graphh);
 
                 pt0_.X += yAxisPosX;
                 pt1_.X += yAxisPosX;

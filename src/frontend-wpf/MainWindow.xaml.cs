@@ -530,7 +530,7 @@ namespace frontend_wpf
 			}
 		}
 
-		void backgoundCaptureFileParsingCompleted(object sender, RunWorkerCompletedEventArgs e)
+		void backgroundCaptureFileParsingCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			System.Windows.MessageBox.Show("backend parsing returned: " + e.Result);
 
@@ -582,7 +582,7 @@ namespace frontend_wpf
 				backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(
 					backgroundCaptureFileParsingProgress);
 				backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(
-					backgoundCaptureFileParsingCompleted);
+					backgroundCaptureFileParsingCompleted);
 
 				backgroundWorker.RunWorkerAsync(fileSpecs);
 			}

@@ -277,15 +277,15 @@ namespace frontend_wpf
             buttonLastPage.IsEnabled = false;
             if (pageCount_ > 0)
             {
-                bool disablePrev = (curPageNo_ > 0);
-                bool disableNext = (curPageNo_ < pageCount_ - 1);
+                bool enablePrev = (curPageNo_ > 0);
+                bool enableNext = (curPageNo_ < pageCount_ - 1);
 
-                buttonFirstPage.IsEnabled = disablePrev;
-                buttonTenPagesBackward.IsEnabled = disablePrev;
-                buttonPrevPage.IsEnabled = disablePrev;
-                buttonNextPage.IsEnabled = disableNext;
-                buttonTenPagesForward.IsEnabled = disableNext;
-                buttonLastPage.IsEnabled = disableNext;
+                buttonFirstPage.IsEnabled = enablePrev;
+                buttonTenPagesBackward.IsEnabled = enablePrev;
+                buttonPrevPage.IsEnabled = enablePrev;
+                buttonNextPage.IsEnabled = enableNext;
+                buttonTenPagesForward.IsEnabled = enableNext;
+                buttonLastPage.IsEnabled = enableNext;
             }
             else
             {

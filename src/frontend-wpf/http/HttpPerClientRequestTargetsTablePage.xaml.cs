@@ -26,7 +26,7 @@ namespace frontend_wpf
 		// number of entries on last page
 		private int entriesOnLastPage_;
 		// entry count per host being stored inside the backend
-		private int[] perHostEntryCounts;
+		private int[] perHostEntryCounts_;
 		// array of model objects, will be inserted into DataGrid
 		EntryViewModel[] modelObjects_ = null;
 		
@@ -150,15 +150,15 @@ namespace frontend_wpf
 		private void calcPageCount()
 		{
 			int hostCount = BackendInterface.backendGetHttpPerClientHostEntryHostCount(backendHandle_);
-			perHostEntryCounts = new int[hostCount];
+			perHostEntryCounts_ = new int[hostCount];
 			
 			entriesCount_ = 0;
 			for (int i = 0; i < hostCount; i++)
 			{
 				// get the concrete entry count per client IP address
-				perHostEntryCounts[i] = BackendInterface.backendGetHttpPerClientHostEntryCountHostAt(backendHandle_, i);
+				perHostEntryCounts_[i] = BackendInterface.backendGetHttpPerClientHostEntryCountHostAt(backendHandle_, i);
 				// accumulate the entry count per host
-				entriesCount_ += perHostEntryCounts[i];
+				entriesCount_ += perHostEntryCounts_[i];
 				
 			}
 			
@@ -209,13 +209,13 @@ namespace frontend_wpf
 			while (indexTmp > 0)
 			{
 				// subtract the number of entries of the current host
-				indexTmp -= perHostEntryCounts[hostIndex];
+				indexTmp -= perHostEntryCounts_[hostIndex];
 				// move to next host
 				hostIndex++;
 			}
 			// check if indexTmp is below 0
 			hostIndexOut = indexTmp < 0 ? hostIndex - 1 : hostIndex;
-			entryIndexOut = indexTmp < 0 ? perHostEntryCounts[hostIndex - 1] + indexTmp : 0;
+			entryIndexOut = indexTmp < 0 ? perHostEntryCounts_[hostIndex - 1] + indexTmp : 0;
 		}
 		
 		private void updateModelObjects()
@@ -397,15 +397,15 @@ namespace frontend_wpf
 			}
 			
 			int totalEntryCount = 0;
-			for (int i = 0; i < perHostEntryCounts.Length; i++)
+			for (int i = 0; i < perHostEntryCounts_.Length; i++)
 			{
-				totalEntryCount += perHostEntryCounts[i];
+				totalEntryCount += perHostEntryCounts_[i];
 			}
 			
 			int curGlobalIndex = 0;
-			for (int hostIndex = 0; hostIndex < perHostEntryCounts.Length; hostIndex++)
+			for (int hostIndex = 0; hostIndex < perHostEntryCounts_.Length; hostIndex++)
 			{
-				for (int entryIndex = 0; entryIndex < perHostEntryCounts[hostIndex]; entryIndex++)
+				for (int entryIndex = 0; entryIndex < perHostEntryCounts_[hostIndex]; entryIndex++)
 				{
 					BackendInterface.backendGetHttpPerClientHostEntryAt(backendHandle_, ref beIpv4Addr_, timestampStr, timestampStr.Capacity, ref beHttpRequestTarget_, ref beHttpUserAgent_, hostIndex, entryIndex);
 					

@@ -157,9 +157,9 @@ namespace frontend_wpf
         {
             if (pageCount_ == 0) return;
 
-            int U = ((entriesOnLastPage_ > 0) ? ((curPageNo_ == (pageCount_ - 1)) ? entriesOnLastPage_ : entriesPerPage_) : entriesPerPage_);
+            int loopCount = ((entriesOnLastPage_ > 0) ? ((curPageNo_ == (pageCount_ - 1)) ? entriesOnLastPage_ : entriesPerPage_) : entriesPerPage_);
 
-            for (int i = 0; i < U; i++)
+            for (int i = 0; i < loopCount; i++)
             {
                 int j = curPageNo_ * entriesPerPage_ + i;
                 BackendInterface.backendGetArpAddressMappingAt(backendHandle_, ref beMapping_, j);

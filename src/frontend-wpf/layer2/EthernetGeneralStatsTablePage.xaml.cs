@@ -35,11 +35,11 @@ namespace frontend_wpf
         {
             if (backendHandle_ != IntPtr.Zero)
             {
-                BackendEthernetGeneralStats ethGeneralStats_ = new BackendEthernetGeneralStats();
-                BackendInterface.initEthernetGeneralStats(ref ethGeneralStats_);
-                BackendInterface.backendGetL2EthernetGeneralStats(backendHandle_, ref ethGeneralStats_);
+                BackendEthernetGeneralStats ethGeneralStats = new BackendEthernetGeneralStats();
+                BackendInterface.initEthernetGeneralStats(ref ethGeneralStats);
+                BackendInterface.backendGetL2EthernetGeneralStats(backendHandle_, ref ethGeneralStats);
 
-                labelValue0.Content = ethGeneralStats_.ethFrameCount;
+                labelValue0.Content = ethGeneralStats.ethFrameCount;
 
                 labelValue1.Visibility = Visibility.Collapsed;
                 labelValue2.Visibility = Visibility.Collapsed;
@@ -47,12 +47,12 @@ namespace frontend_wpf
                 labelEthFramesParsed.Visibility = Visibility.Collapsed;
                 labelEthFramesSkipped.Visibility = Visibility.Collapsed;
 
-                labelValue3.Content = ethGeneralStats_.minEthFrameSize;
-                labelValue4.Content = ethGeneralStats_.maxEthFrameSize;
-                labelValue5.Content = ethGeneralStats_.untaggedEthFrameCount;
-                labelValue6.Content = ethGeneralStats_.singleTaggedEthFrameCount;
-                labelValue7.Content = ethGeneralStats_.doubleTaggedEthFrameCount;
-                labelValue8.Content = ethGeneralStats_.ipv4PacketCount;
+                labelValue3.Content = ethGeneralStats.minEthFrameSize;
+                labelValue4.Content = ethGeneralStats.maxEthFrameSize;
+                labelValue5.Content = ethGeneralStats.untaggedEthFrameCount;
+                labelValue6.Content = ethGeneralStats.singleTaggedEthFrameCount;
+                labelValue7.Content = ethGeneralStats.doubleTaggedEthFrameCount;
+                labelValue8.Content = ethGeneralStats.ipv4PacketCount;
             }
             else
             {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace frontend_wpf
 {
-    class            TcpMenuPage : BaseButtonMenuPage
+    class TcpMenuPage : BaseButtonMenuPage
     {
         public TcpMenuPage(MainWindow mainWindow) :
             base(mainWindow)
