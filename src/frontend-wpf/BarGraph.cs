@@ -78,8 +78,8 @@ namespace frontend_wpf
             // Transforms a point of the unit square into a point in screen space. It 
             // can be assumed, that (w, h) is equal to (this.Width, this.Height).
 
-            pt.X = pt.X - (               w - 1);
-            pt.Y = (1.0 - pt.Y) * (h - 1);;
+            pt.X = pt.X - (w - 1);
+            pt.Y = (1.0 - pt.Y) * (h - 1);
         }
 
         protected override void OnRender(DrawingContext dc)

@@ -118,7 +118,7 @@ namespace frontend_wpf
             double axisLineSpacing = yrange_ / axisLineCount;
 
             double yval = minyval_;
-            for (int i=0; i < 5; ++i, yval += axisLineSpacing)
+            for (int i=0; i < axisLineCount; ++i, yval += axisLineSpacing)
             {
                 pt0_.X = 0;
                 pt0_.Y = yval;

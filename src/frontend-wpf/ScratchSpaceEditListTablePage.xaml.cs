@@ -156,7 +156,7 @@ namespace frontend_wpf
 
         private void calcPageCount()
         {
-            entriesCount_      = backingList_.AsEnumerable().Count();
+            entriesCount_      = backingList_.Count;
             pageCount_         = entriesCount_ / entriesPerPage_;
             entriesOnLastPage_ = entriesCount_ % entriesPerPage_;
             if (entriesOnLastPage_ > 0) pageCount_++;

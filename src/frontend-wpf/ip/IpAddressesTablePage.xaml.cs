@@ -160,11 +160,11 @@ namespace frontend_wpf
         {
             if (this.pageCount_ > 0)
             {
-                this.lblCurrentPage.Content = "Page " + (this.curPageNo_ + 1) + " / " + this.pageCount_.ToString();
+                this.lblCurrentPage.Content = "Page " + (this.curPageNo_ + 1) + " / " + this.pageCount_;
             }
             else
             {
-                this.lblCurrentPage.Content = "Page " + 0 + " / " + 0;
+                this.lblCurrentPage.Content = "Page 0 / 0";
             }
 
         }
@@ -560,7 +560,7 @@ namespace frontend_wpf
 
         private void buttonExportToClipboard_Click(object sender, RoutedEventArgs e)
         {
-            bool isCsv = (sender == this.buttonExportCsvToClipboard) ? true : false;
+            bool isCsv = (sender == this.buttonExportCsvToClipboard);
 
             StringBuilder sb = new StringBuilder();
 

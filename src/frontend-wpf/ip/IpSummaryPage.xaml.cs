@@ -51,7 +51,7 @@ namespace frontend_wpf
             }
             else
             {
-    			labelValue0.Content = "";
+                labelValue0.Content = "";
                 labelValue1.Content = "";
                 labelValue2.Content = "";
                 labelValue3.Content = "";

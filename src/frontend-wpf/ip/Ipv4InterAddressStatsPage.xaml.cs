@@ -130,6 +130,6 @@ namespace frontend_wpf
         private IntPtr backendHandle_;
         private uint addr1_;
         private uint addr2_;
-		#endregion
+        #endregion
     }
 }

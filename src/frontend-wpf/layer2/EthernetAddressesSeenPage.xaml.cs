@@ -125,20 +125,17 @@ namespace frontend_wpf
         {
             DataGridTextColumn textCol1 = new DataGridTextColumn();
             textCol1.Header = "Address";
-            Binding binding1 = new Binding("AddrStr");
-            textCol1.Binding = binding1;
+            textCol1.Binding = new Binding("AddrStr");
             dataGrid.Columns.Add(textCol1);
 
             DataGridTextColumn textCol2 = new DataGridTextColumn();
             textCol2.Header = "Manufacturer";
-            Binding binding2 = new Binding("Mfg");
-            textCol2.Binding = binding2;
+            textCol2.Binding = new Binding("Mfg");
             dataGrid.Columns.Add(textCol2);
 
             DataGridTextColumn textCol3 = new DataGridTextColumn();
             textCol3.Header = "Count";
-            Binding binding3 = new Binding("Count");
-            textCol3.Binding = binding3;
+            textCol3.Binding = new Binding("Count");
             dataGrid.Columns.Add(textCol3);
         }
 

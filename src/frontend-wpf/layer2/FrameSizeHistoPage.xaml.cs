@@ -106,7 +106,7 @@ namespace frontend_wpf
 
                 frameSize = BackendInterface.backendGetL2EthernetFrameSizeHistoNextSize(backendHandle_, frameSize);
 
-                for (int i = 0; i < (int)frameSizeHistoCount; i++)
+                for (int i = 0; i < frameSizeHistoCount; i++)
                 {
                     allModelObjects_[i] = new EntryViewModel();
 
@@ -140,7 +140,7 @@ namespace frontend_wpf
 
                 frameSize = BackendInterface.backendGetL2LinuxCookedFrameSizeHistoNextSize(backendHandle_, frameSize);
 
-                for (int i = 0; i < (int)frameSizeHistoCount; i++)
+                for (int i = 0; i < frameSizeHistoCount; i++)
                 {
                     allModelObjects_[i] = new EntryViewModel();
 
@@ -230,7 +230,7 @@ namespace frontend_wpf
             if (!empty_)
             {
                 pageCount_ = entriesCount_ / entriesPerPage_;
-                entriesOnLastPage_ = (int)(entriesCount_ % entriesPerPage_);
+                entriesOnLastPage_ = entriesCount_ % entriesPerPage_;
                 if (entriesOnLastPage_ > 0)
                     pageCount_++;
             }
