@@ -168,10 +168,10 @@ namespace frontend_wpf
         #endregion
 
         #region backend general stats for arp                                                 
-        private static UInt32 MAGIC_ARPGGENERALSTATS = 0x1745EF5C;
+        private static UInt32 MAGIC_ARPGENERALSTATS = 0x1745EF5C;
         public static void initArpGeneralStats(ref BackendArpGeneralStats s)
         {
-            s.magic = MAGIC_ARPGGENERALSTATS;
+            s.magic = MAGIC_ARPGENERALSTATS;
             s.version = 1;
         }
 
@@ -315,7 +315,7 @@ namespace frontend_wpf
             StringBuilder timestampStrFirstSeenOut,
             int timestampStrFirstSeenOutSize,
             StringBuilder timestampStrLastSeenOut,
-            int timestampStrFirstLastSeenOutSize,
+            int timestampStrLastSeenOutSize,
 
             int index);
 
@@ -362,7 +362,7 @@ namespace frontend_wpf
             StringBuilder timestampStrFirstSeenOut,
             int timestampStrFirstSeenOutSize,
             StringBuilder timestampStrLastSeenOut,
-            int timestampStrFirstLastSeenOutSize,
+            int timestampStrLastSeenOutSize,
 
             eBackendAddrListType addrListType,
             ref BackendTimeWindow timeWindow,
@@ -465,7 +465,7 @@ namespace frontend_wpf
         }
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetUdpGeneralStats(IntPtr handle, ref BackendUdpGeneralStats tcpGeneralStats);
+        public extern static void backendGetUdpGeneralStats(IntPtr handle, ref BackendUdpGeneralStats udpGeneralStats);
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static UInt64 backendGetUdpPortsSeenMaskAt(IntPtr handle, ePortsListType portsListType, int index);
@@ -674,13 +674,13 @@ namespace frontend_wpf
         public extern static int backendGetHttpUserAgentsCount(IntPtr handle);
 
         [DllImport("backend.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetHttpUserAgentsAt(IntPtr handle, ref BackendHttpUserAgent httpRequestTargetOut, int index); // index is INSIDE the backend-exporting code
+        public extern static void backendGetHttpUserAgentsAt(IntPtr handle, ref BackendHttpUserAgent httpUserAgentOut, int index); // index is INSIDE the backend-exporting code
 
         [DllImport("backend.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         public extern static int backendGetHttpUserAgentsFilteredCount(IntPtr handle, string filter);
 
         [DllImport("backend.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        public extern static void backendGetHttpUserAgentsFilteredAt(IntPtr handle, ref BackendHttpUserAgent httpRequestTargetOut, string filter, int index); // index is INSIDE the backend-exporting code
+        public extern static void backendGetHttpUserAgentsFilteredAt(IntPtr handle, ref BackendHttpUserAgent httpUserAgentOut, string filter, int index); // index is INSIDE the backend-exporting code
 
         [DllImport("backend.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static int backendGetHttpPerClientHostEntryHostCount(IntPtr handle);

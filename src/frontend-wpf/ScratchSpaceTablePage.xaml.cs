@@ -117,9 +117,9 @@ namespace frontend_wpf
             showhideConfirmCancelButtons();
         }
 
-        public void setSelectionModeAllowSelection(eSelectionModeAllowSelection selModeallowSel)
+        public void setSelectionModeAllowSelection(eSelectionModeAllowSelection selModeAllowSel)
         {
-            selModeAllowSel_ = selModeallowSel;
+            selModeAllowSel_ = selModeAllowSel;
 
             calcPageCount();
 
