@@ -58,10 +58,11 @@ namespace frontend_wpf
 
 		private void buttonCancel_Click(object sender, RoutedEventArgs e)
 		{
+			bool wasPaused = isPaused_;
 			isPaused_ = true; // pause until the user has decided whether he wants to cancel or not
 			if (MessageBox.Show("Do you really want to cancel the parsing?", "", MessageBoxButton.YesNo) == MessageBoxResult.No)
 			{
-				isPaused_ = false;
+				isPaused_ = wasPaused;
 				return;
 			}
 
