@@ -140,7 +140,7 @@ namespace frontend_wpf
                     Debug.WriteLine("ChooseCaptureFiles.isFileValid(): OK");
                     return true;
                 }
-                catch (IOException exc)
+                catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException)
                 {
                     Debug.WriteLine("ChooseCaptureFiles.isFileValid(): caught: " + exc.StackTrace);
                 }
@@ -167,7 +167,7 @@ namespace frontend_wpf
             {
                 lines = File.ReadAllLines(filePath);
             }
-            catch (IOException)
+            catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException)
             {
                 return false;
             }
@@ -355,13 +355,13 @@ namespace frontend_wpf
             }
 
             string txt;
-            if (hasText)
+            if (hasUnicode)
             {
-                txt = Clipboard.GetText(TextDataFormat.Text);
+                txt = Clipboard.GetText(TextDataFormat.UnicodeText);
             }
             else
             {
-                txt = Clipboard.GetText(TextDataFormat.UnicodeText);
+                txt = Clipboard.GetText(TextDataFormat.Text);
             }
 
             if (txt.Length == 0)
