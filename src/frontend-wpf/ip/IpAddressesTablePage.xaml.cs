@@ -462,16 +462,17 @@ namespace frontend_wpf
                 if (!isAllDots)
                 {
                     string[] parts = filterText.Split('.');
-                    UInt32[] outBytes = new UInt32[4];
+                    UInt32?[] outBytes = new UInt32?[4];
 
                     int outCount = 0;
-                    for (int i = 0; i < parts.Length; i++)
+                    for (int i = 0; i < parts.Length && i < 4; i++)
                     {
                         UInt32 ipv4Byte;
 
                         if (UInt32.TryParse(parts[i], out ipv4Byte) == true)
                         {
-                            outBytes[outCount++] = ipv4Byte;
+                            outBytes[i] = ipv4Byte;
+                            outCount = i + 1;
 
                             if (outCount == 4)
                             {
@@ -487,7 +488,8 @@ namespace frontend_wpf
                     {
                         for (int i = 0; i < outCount; i++)
                         {
-                            beAddrFilter_.filter |= ((outBytes[i] & 0xFF) << ((3 - i) * 8));
+                            if (outBytes[i] == null) continue; // an empty or non-numeric octet matches any value
+                            beAddrFilter_.filter |= ((outBytes[i].Value & 0xFF) << ((3 - i) * 8));
                             beAddrFilter_.mask |= ((UInt32)1 << (3 - i));
                         }
 
