@@ -57,6 +57,7 @@ namespace frontend_wpf
 
             this.xrange_ = this.maxxval_ - this.minxval_;
             this.yrange_ = this.maxyval_ - this.minyval_;
+            if (this.yrange_ == 0) this.yrange_ = 1;
 
             // Determine width of bars in range (0, 1).
 
